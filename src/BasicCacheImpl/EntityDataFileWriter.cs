@@ -1,0 +1,79 @@
+using System;
+using System.Threading;
+
+using BrariVan.Core.BOM;
+using BrariVan.Utility.Common;
+using BrariVan.Utility.Common.Logging;
+
+namespace BrariVan.Business.Cache.BasicCacheImpl
+{
+    internal class EntityDataFileWriter
+    {
+        #region Fields
+
+        private EntityCache   _entityCacheInstance;
+        private CachedEntityDescriptor  _entityDescriptor;
+        private IBOMCollection _entityCollection;
+
+        #endregion //Fields
+
+        #region ObjectState
+
+        public EntityCache EntityCacheInstance
+        {
+            get { return _entityCacheInstance;  }
+            set { _entityCacheInstance = value; }
+        }
+
+        internal CachedEntityDescriptor EntityDescriptor
+        {
+            get { return _entityDescriptor;  }
+            set { _entityDescriptor = value; }
+        }
+
+        public IBOMCollection  EntityCollection
+        {
+            get { return _entityCollection;  }
+            set { _entityCollection = value; }
+        }
+
+        #endregion //ObjectState
+
+        #region Construction
+        
+        public EntityDataFileWriter(EntityCache entityCacheInstance, CachedEntityDescriptor entityDescriptor, IBOMCollection entityCollection)
+        {
+            this.EntityCacheInstance = entityCacheInstance;
+            this.EntityDescriptor    = entityDescriptor;
+            this.EntityCollection    = entityCollection;
+        }
+
+        #endregion //Construction
+
+        #region Methods
+
+        public void BeginWrite()
+        {
+            ThreadPool.QueueUserWorkItem(BeginWriteWorker, this);
+        }
+
+        public static void BeginWriteWorker(Object entityDataFileWriter)
+        {
+            EntityDataFileWriter _entityDataFileWriter = (EntityDataFileWriter)entityDataFileWriter;
+
+			try
+			{
+				 Stopwatch stopWatch = Stopwatch.Instance;
+                 _entityDataFileWriter.EntityCacheInstance.SaveEntityDataFile(_entityDataFileWriter.EntityDescriptor, _entityDataFileWriter.EntityCollection);
+				 Stopwatch totalTime = stopWatch.Stop();
+				 Log.Timing(totalTime, "Wrote data and version files for: {0}", _entityDataFileWriter.EntityDescriptor.Key);
+            }
+            catch (Exception de)
+            {
+                Log.Error(de, "Could not write entity data and version files.");
+                _entityDataFileWriter.EntityCacheInstance.RemoveEntityCachedFiles(_entityDataFileWriter.EntityDescriptor.Key);
+            }
+        }
+        #endregion //Methods
+    }
+}
