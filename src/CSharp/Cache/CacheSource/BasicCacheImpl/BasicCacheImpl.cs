@@ -145,7 +145,7 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
 
             if (ShouldFilterEntitiesBySecurityCredentials(entityType))
             {
-                return FilterBySecurityCredentials(entityType, entityCollection, securityCredentials);
+                entityCollection = FilterBySecurityCredentials(entityType, entityCollection, securityCredentials);
             }
 
             // Apply the search parameters

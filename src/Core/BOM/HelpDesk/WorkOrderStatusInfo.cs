@@ -1,0 +1,36 @@
+using System;
+
+namespace BrariVan.Core.BOM.HelpDesk
+{
+    /// <summary>
+    /// Summary information about a work-order status.
+    /// </summary>
+    [Serializable]
+    public class WorkOrderStatusInfo : BOMEntity
+    {
+        #region Instance Fields
+        private string _name;
+        private string _localizedName;
+        #endregion Instance Fields
+
+        #region Properties
+        /// <summary>
+        /// Name of the work-order status.
+        /// </summary>
+        public string Name
+        {
+            get { return this._name; }
+            set { this._name = value; }
+        }
+
+        /// <summary>
+        /// Name in the default culture (set by the cache's localizer, not stored in the database).
+        /// </summary>
+        public string LocalizedName
+        {
+            get { return this._localizedName; }
+            set { this._localizedName = value; }
+        }
+        #endregion Properties
+    }
+}

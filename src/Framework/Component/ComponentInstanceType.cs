@@ -1,0 +1,11 @@
+namespace BrariVan.Framework.Component
+{
+    /// <summary>
+    /// Where a component instance runs.
+    /// </summary>
+    public enum ComponentInstanceType
+    {
+        /// <summary>In the caller's process.</summary>
+        Local
+    }
+}
