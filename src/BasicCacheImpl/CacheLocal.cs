@@ -432,7 +432,7 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
         {
             BasicCacheImpl BasicCacheImpl = null;
 
-            InstanceCreationStrategyType InstanceCreationStrategyType = InstanceCreationStrategyType.Singleton;
+            InstanceCreationStrategyType InstanceCreationStrategyType = ConfigurationManager.DeploymentSpec.InstanceCreationStrategy;
 
             if (IsCreationStrategyInitialized == false)
             {
@@ -441,7 +441,6 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
                     if (IsCreationStrategyInitialized == false)
                     {
                         ImplementationClassName = ConfigurationManager.DeploymentSpec.ImplementationClass;
-                        InstanceCreationStrategyType = ConfigurationManager.DeploymentSpec.InstanceCreationStrategy;
                         global::BrariVan.Core.Configuration.ConfigurationSection componentFrameworkConfigurationSection = RampComponentConfiguration.GetComponentFrameworkConfigurationSection();
                         string icsClass = componentFrameworkConfigurationSection.GetParameter(Enum.GetName(typeof(InstanceCreationStrategyType), InstanceCreationStrategyType) + "InstanceCreationStrategy").GetAttribute("Class").Value;
                         Type strategyClass = Type.GetType(icsClass);

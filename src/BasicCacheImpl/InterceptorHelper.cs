@@ -32,7 +32,6 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
                 {
                     if (_interceptorClassInitialized == false)
                     {
-                        _interceptorClassInitialized = true;
                         try
                         {
                             string interceptorClass = null;
@@ -48,6 +47,8 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
                                     throw new CacheException(ErrorCode.ComponentInitializationError, "Service Interceptor type: " + interceptorClass);
                                 }
                             }
+
+                            _interceptorClassInitialized = true;
                         }
                         catch (BaseException)
                         {

@@ -5,14 +5,17 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Security.Authentication;
+using System.Xml.Linq;
 
 using BrariVan.Business.Cache.BasicCacheImpl;
 using BrariVan.Core.BOM;
 using BrariVan.Core.BOM.HelpDesk;
 using BrariVan.Core.BOM.Inventory;
+using BrariVan.Core.Configuration;
 using BrariVan.Core.Credential;
 using BrariVan.Core.Security;
 using BrariVan.Framework.Component;
+using BrariVan.Utility.Encryption;
 using BrariVan.Utility.Filter;
 using Xunit;
 
@@ -92,6 +95,25 @@ namespace BrariVan.Business.Cache.Tests
             using (Security security = SecurityFactory.GetInstance())
             {
                 Assert.Throws<AuthenticationException>(() => security.Authenticate(new ComponentName("Cache", "wrong password")));
+            }
+
+            // An installation that sets its own key refuses the password made with the shipped one
+            XElement passwordKey = ((XDocument)typeof(ConfigurationSection).GetField("_document", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
+                .Descendants("Attribute").Single(attribute => (string)attribute.Attribute("Name") == "PasswordKey");
+            string shippedKey = passwordKey.Attribute("Value").Value;
+            string shippedKeyPassword = ComponentEncryption.CreateComponentPassword("Cache");
+            passwordKey.SetAttributeValue("Value", "installation key");
+
+            try
+            {
+                using (Security security = SecurityFactory.GetInstance())
+                {
+                    Assert.Throws<AuthenticationException>(() => security.Authenticate(new ComponentName("Cache", shippedKeyPassword)));
+                }
+            }
+            finally
+            {
+                passwordKey.SetAttributeValue("Value", shippedKey);
             }
         }
 

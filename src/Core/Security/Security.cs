@@ -42,8 +42,9 @@ namespace BrariVan.Core.Security
             {
                 if (this._connection == null)
                 {
-                    this._connection = DataAccessFactory.GetInstance().GetConnection(SearchConfiguration.ConnectionString);
-                    this._connection.Open();
+                    IDbConnection connection = DataAccessFactory.GetInstance().GetConnection(SearchConfiguration.ConnectionString);
+                    connection.Open();
+                    this._connection = connection;
                 }
 
                 return this._connection;

@@ -2,6 +2,8 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 
+using BrariVan.Core.Configuration;
+
 namespace BrariVan.Utility.Encryption
 {
     /// <summary>
@@ -9,7 +11,13 @@ namespace BrariVan.Utility.Encryption
     /// </summary>
     public static class ComponentEncryption
     {
-        private static readonly byte[] ComponentPasswordKey = Encoding.UTF8.GetBytes("BrariVan.Component.Password.Key");
+        /// <summary>
+        /// The secret key of the component passwords (Security/ComponentAuthentication/PasswordKey), set per installation.
+        /// </summary>
+        private static byte[] ComponentPasswordKey
+        {
+            get { return Encoding.UTF8.GetBytes(ConfigurationSection.GetSection("Security").GetParameter("ComponentAuthentication").GetAttribute("PasswordKey").Value); }
+        }
 
         /// <summary>
         /// Creates the password of the named component: the Base64 HMAC-SHA256 of its UTF-8 name.

@@ -51,6 +51,7 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
         #region Class Data
 
         private static EntityCache _entityDataCache;
+        private static object EntityDataCacheLock = new object();
 
         private SecurityCredentials _credentials;
         private bool _isInitialized;
@@ -70,32 +71,35 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
         {
             get
             {
-                if (_entityDataCache == null)
+                lock (EntityDataCacheLock)
                 {
-                    //instantiate the entity data caching handler and 
-                    //start the task of writing specified entities to cache
-                    _entityDataCache =
-                        new EntityCache(_credentials,
-                                        ConfigurationManager.General.DataRefreshRateInMinutes,
-                                        ConfigurationManager.General.DataSynchronizationRateInMinutes,
-                                        ConfigurationManager.General.EnableDataSynchronization,
-                                        ConfigurationManager.General.MinimumCountToApplySynchronizationThreshhold,
-                                        ConfigurationManager.General.PercentSynchronizationThreshhold);
-
-                    if (ConfigurationManager.General.EnableDataSynchronization)
+                    if (_entityDataCache == null)
                     {
-                        //If this is a client acting in standalone mode, look for updates to the security
-                        //profile, and remove these entities from the cache if changes occur
-                        if (_credentials is ClientCredentials)
-                        {
-                            VerifyUserSecurityPolicyChanges(_credentials);
-                        }
+                        //instantiate the entity data caching handler and 
+                        //start the task of writing specified entities to cache
+                        _entityDataCache =
+                            new EntityCache(_credentials,
+                                            ConfigurationManager.General.DataRefreshRateInMinutes,
+                                            ConfigurationManager.General.DataSynchronizationRateInMinutes,
+                                            ConfigurationManager.General.EnableDataSynchronization,
+                                            ConfigurationManager.General.MinimumCountToApplySynchronizationThreshhold,
+                                            ConfigurationManager.General.PercentSynchronizationThreshhold);
 
-                        //If this is a service instance, verify that the language is the same that's being served
-                        //from the cache
-                        if (_credentials is ComponentCredentials)
+                        if (ConfigurationManager.General.EnableDataSynchronization)
                         {
-                            VerifyCacheLanguageSettings(Localization.GetDefaultLocalizer().CultureInfo.Name);
+                            //If this is a client acting in standalone mode, look for updates to the security
+                            //profile, and remove these entities from the cache if changes occur
+                            if (_credentials is ClientCredentials)
+                            {
+                                VerifyUserSecurityPolicyChanges(_credentials);
+                            }
+
+                            //If this is a service instance, verify that the language is the same that's being served
+                            //from the cache
+                            if (_credentials is ComponentCredentials)
+                            {
+                                VerifyCacheLanguageSettings(Localization.GetDefaultLocalizer().CultureInfo.Name);
+                            }
                         }
                     }
                 }

@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Threading;
 using System.Timers;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -24,7 +25,7 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
    {
       #region Instance Fields
       private object _cacheLock = new object();
-      private Dictionary<string, IBOMCollection> _cacheMap = new Dictionary<string, IBOMCollection>();
+      private ConcurrentDictionary<string, IBOMCollection> _cacheMap = new ConcurrentDictionary<string, IBOMCollection>();
 
       private SecurityCredentials _credentials;
 
@@ -67,7 +68,7 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
          get { return _cacheLock; }
       }
 
-      private Dictionary<string, IBOMCollection> CacheMap
+      private ConcurrentDictionary<string, IBOMCollection> CacheMap
       {
          get { return _cacheMap; }
       }
@@ -507,7 +508,7 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
          }
 
          // Remove collection from cache
-         this.CacheMap.Remove(entityDescriptor.Key);
+         this.CacheMap.TryRemove(entityDescriptor.Key, out _);
 
          // Remove files from disk
          this.RemoveEntityCachedFiles(entityDescriptor.Key);
@@ -617,6 +618,9 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
       #region Dispose Code
       public void Dispose()
       {
+         this._cacheRefreshTimer?.Dispose();
+         this._cacheSynchronizationTimer?.Dispose();
+
          // Attempt to get a lock on the central cache lock
          lock (this.CacheLock)
          {
