@@ -407,9 +407,9 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
             {
                 lock (ObjectLock)
                 {
-                    BasicCacheImpl BasicCacheImpl;
-                    BasicCacheImpl = (BasicCacheImpl)CreationStrategy.GetInstance(ImplementationClassName);
-                    BasicCacheImpl.OnReinit(_credentials);
+                    BasicCacheImpl basicCacheImpl;
+                    basicCacheImpl = (BasicCacheImpl)CreationStrategy.GetInstance(ImplementationClassName);
+                    basicCacheImpl.OnReinit(_credentials);
                 }
             }
         }
@@ -419,20 +419,20 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
         /// </summary>
         private void InitializeInterceptorInstance()
         {
-            BasicCacheImpl BasicCacheImpl = this.GetImplementationInstance();
+            BasicCacheImpl basicCacheImpl = this.GetImplementationInstance();
 
-            ICacheSecureDelegator CacheSecure = new CacheSecure(BasicCacheImpl);
+            ICacheSecureDelegator cacheSecure = new CacheSecure(basicCacheImpl);
             _interceptor = InterceptorHelper.GetInterceptorInstance();
             _interceptor.OnInit(_credentials);
 
-            _interceptor.SecureDelegator = CacheSecure;
+            _interceptor.SecureDelegator = cacheSecure;
         }
 
         private BasicCacheImpl GetImplementationInstance()
         {
-            BasicCacheImpl BasicCacheImpl = null;
+            BasicCacheImpl basicCacheImpl = null;
 
-            InstanceCreationStrategyType InstanceCreationStrategyType = ConfigurationManager.DeploymentSpec.InstanceCreationStrategy;
+            InstanceCreationStrategyType instanceCreationStrategyType = ConfigurationManager.DeploymentSpec.InstanceCreationStrategy;
 
             if (IsCreationStrategyInitialized == false)
             {
@@ -442,7 +442,7 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
                     {
                         ImplementationClassName = ConfigurationManager.DeploymentSpec.ImplementationClass;
                         global::BrariVan.Core.Configuration.ConfigurationSection componentFrameworkConfigurationSection = RampComponentConfiguration.GetComponentFrameworkConfigurationSection();
-                        string icsClass = componentFrameworkConfigurationSection.GetParameter(Enum.GetName(typeof(InstanceCreationStrategyType), InstanceCreationStrategyType) + "InstanceCreationStrategy").GetAttribute("Class").Value;
+                        string icsClass = componentFrameworkConfigurationSection.GetParameter(Enum.GetName(typeof(InstanceCreationStrategyType), instanceCreationStrategyType) + "InstanceCreationStrategy").GetAttribute("Class").Value;
                         Type strategyClass = Type.GetType(icsClass);
 
                         CreationStrategy = (IInstanceCreationStrategy)Activator.CreateInstance(strategyClass);
@@ -457,27 +457,27 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
 
                     if (CreationStrategy is SingletonInstanceCreationStrategy)
                     {
-                        BasicCacheImpl = (BasicCacheImpl)CreationStrategy.GetInstance(ImplementationClassName);
-                        BasicCacheImpl.OnInit(_credentials);
+                        basicCacheImpl = (BasicCacheImpl)CreationStrategy.GetInstance(ImplementationClassName);
+                        basicCacheImpl.OnInit(_credentials);
                     }
 
                     IsCreationStrategyInitialized = true;
                 }
             }
 
-            if (BasicCacheImpl == null)
+            if (basicCacheImpl == null)
             {
-                BasicCacheImpl = (BasicCacheImpl)CreationStrategy.GetInstance(ImplementationClassName);
+                basicCacheImpl = (BasicCacheImpl)CreationStrategy.GetInstance(ImplementationClassName);
 
                 if (CreationStrategy is AlwaysCreateInstanceCreationStrategy)
                 {
-                    BasicCacheImpl.OnInit(_credentials);
+                    basicCacheImpl.OnInit(_credentials);
                 }
             }
 
-            BasicCacheImpl.CreationStrategyType = InstanceCreationStrategyType;
+            basicCacheImpl.CreationStrategyType = instanceCreationStrategyType;
 
-            return BasicCacheImpl;
+            return basicCacheImpl;
         }
 
         public override void OnRegister()

@@ -1204,7 +1204,7 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
 
       private void VerifySynchronizationVersionState()
       {
-         int _maxDBVersion = this.LastMaxDBVersionChecked;
+         int originalMaxDBVersion = this.LastMaxDBVersionChecked;
          List<string> tableNameList = new List<string>();
          Stopwatch stopwatch = Stopwatch.Instance;
 
@@ -1242,8 +1242,8 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
 
             if (tableNameList.Count > 0)
             {
-               int numberOfEntitiesToProcess = 0;
-               IList tableNewVersionNumberList = this.SynchronizationQuery.GetMaxDBVersionForTables(this.LastMaxDBVersionChecked, tableNameList, out numberOfEntitiesToProcess);
+               int maxDBVersion = 0;
+               IList tableNewVersionNumberList = this.SynchronizationQuery.GetMaxDBVersionForTables(this.LastMaxDBVersionChecked, tableNameList, out maxDBVersion);
 
 
                // Get the list of table names whose entities were modified in the timespan between cache versions
@@ -1278,13 +1278,13 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
             this.LastMaxDBVersionChecked = latestMaxDBVersion;
             this.SaveSynchronizationVersionState();
 
-            Log.Timing(stopwatch.Stop(), "Verified synchronization version state: Original = {0}, Latest = {1}", _maxDBVersion, latestMaxDBVersion);
+            Log.Timing(stopwatch.Stop(), "Verified synchronization version state: Original = {0}, Latest = {1}", originalMaxDBVersion, latestMaxDBVersion);
          }
          catch (Exception ex)
          {
             Log.Error(ex, "Could not complete cache version state verification.");
 
-            this.LastMaxDBVersionChecked = _maxDBVersion;
+            this.LastMaxDBVersionChecked = originalMaxDBVersion;
          }
       }
 

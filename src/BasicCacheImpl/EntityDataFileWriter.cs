@@ -59,19 +59,19 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
 
         public static void BeginWriteWorker(Object entityDataFileWriter)
         {
-            EntityDataFileWriter _entityDataFileWriter = (EntityDataFileWriter)entityDataFileWriter;
+            EntityDataFileWriter writer = (EntityDataFileWriter)entityDataFileWriter;
 
 			try
 			{
 				 Stopwatch stopWatch = Stopwatch.Instance;
-                 _entityDataFileWriter.EntityCacheInstance.SaveEntityDataFile(_entityDataFileWriter.EntityDescriptor, _entityDataFileWriter.EntityCollection);
+                 writer.EntityCacheInstance.SaveEntityDataFile(writer.EntityDescriptor, writer.EntityCollection);
 				 Stopwatch totalTime = stopWatch.Stop();
-				 Log.Timing(totalTime, "Wrote data and version files for: {0}", _entityDataFileWriter.EntityDescriptor.Key);
+				 Log.Timing(totalTime, "Wrote data and version files for: {0}", writer.EntityDescriptor.Key);
             }
-            catch (Exception de)
+            catch (Exception ex)
             {
-                Log.Error(de, "Could not write entity data and version files.");
-                _entityDataFileWriter.EntityCacheInstance.RemoveEntityCachedFiles(_entityDataFileWriter.EntityDescriptor.Key);
+                Log.Error(ex, "Could not write entity data and version files.");
+                writer.EntityCacheInstance.RemoveEntityCachedFiles(writer.EntityDescriptor.Key);
             }
         }
         #endregion //Methods

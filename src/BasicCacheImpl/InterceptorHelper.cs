@@ -23,7 +23,7 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
         /// <returns>Concrete instance of CacheInterceptor</returns>
         public static CacheInterceptor GetInterceptorInstance()
         {
-            CacheInterceptor _interceptorInstance = null;
+            CacheInterceptor interceptorInstance = null;
 
             // does the cache have a filtering interceptor defined
             if (_interceptorClassInitialized == false)
@@ -64,14 +64,14 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
 
             if (_interceptorClassReflectedType != null)
             {
-                _interceptorInstance = (CacheInterceptor)Activator.CreateInstance(_interceptorClassReflectedType);
+                interceptorInstance = (CacheInterceptor)Activator.CreateInstance(_interceptorClassReflectedType);
             }
             else
             {
-                _interceptorInstance = new CacheInterceptor();
+                interceptorInstance = new CacheInterceptor();
             }
 
-            return _interceptorInstance;
+            return interceptorInstance;
         }
         #endregion Static Methods
 

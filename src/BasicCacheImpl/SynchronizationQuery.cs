@@ -262,12 +262,12 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
 	    /// <summary>
 	    /// Determines for the given primary tables their max DBVersion.
 	    /// </summary>
-	    /// <param name="lasMaxDBVersionChecked">The las max DB version checked.</param>
+	    /// <param name="lastMaxDBVersionChecked">The last max DB version checked.</param>
 	    /// <param name="namesOfTablesToCheck">The names of tables to check.</param>
 	    /// <param name="maxDBVersion">The max DB version.</param>
 	    /// <returns></returns>
 	    public IList GetMaxDBVersionForTables(
-            int lasMaxDBVersionChecked, List<string> namesOfTablesToCheck, out int maxDBVersion)
+            int lastMaxDBVersionChecked, List<string> namesOfTablesToCheck, out int maxDBVersion)
 		{
 		    IList result = new ArrayList();
 			int tempMaxDBVersion = -1;
@@ -307,7 +307,7 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
 							// last checked version
 							IDataParameter paraLastDBChangeLogID = command.CreateParameter();
 							paraLastDBChangeLogID.ParameterName = QueryParameterTableCacheVersion;
-							paraLastDBChangeLogID.Value = lasMaxDBVersionChecked;
+							paraLastDBChangeLogID.Value = lastMaxDBVersionChecked;
 							paraLastDBChangeLogID.DbType = DbType.Int32;
 							command.Parameters.Add( paraLastDBChangeLogID);
 
@@ -324,7 +324,7 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
 							command.CommandType = CommandType.Text;
 							Log.Timing(
 								"Get MaxDBVersion for tables: MaxDBVersion={0} SQL={1} ", 
-								lasMaxDBVersionChecked, command.CommandText);
+								lastMaxDBVersionChecked, command.CommandText);
 
 							using( IDataReader reader = command.ExecuteReader() )
 							{
