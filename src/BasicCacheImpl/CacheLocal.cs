@@ -407,8 +407,7 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
             {
                 lock (ObjectLock)
                 {
-                    BasicCacheImpl basicCacheImpl;
-                    basicCacheImpl = (BasicCacheImpl)CreationStrategy.GetInstance(ImplementationClassName);
+                    BasicCacheImpl basicCacheImpl = (BasicCacheImpl)CreationStrategy.GetInstance(ImplementationClassName);
                     basicCacheImpl.OnReinit(_credentials);
                 }
             }
@@ -441,7 +440,7 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
                     if (IsCreationStrategyInitialized == false)
                     {
                         ImplementationClassName = ConfigurationManager.DeploymentSpec.ImplementationClass;
-                        global::BrariVan.Core.Configuration.ConfigurationSection componentFrameworkConfigurationSection = RampComponentConfiguration.GetComponentFrameworkConfigurationSection();
+                        ConfigurationSection componentFrameworkConfigurationSection = RampComponentConfiguration.GetComponentFrameworkConfigurationSection();
                         string icsClass = componentFrameworkConfigurationSection.GetParameter(Enum.GetName(typeof(InstanceCreationStrategyType), instanceCreationStrategyType) + "InstanceCreationStrategy").GetAttribute("Class").Value;
                         Type strategyClass = Type.GetType(icsClass);
 

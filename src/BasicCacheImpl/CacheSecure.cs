@@ -162,7 +162,7 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
 
         #region IService Wrapper
 
-        public Framework.Component.InstanceInformation GetInstanceInformation()
+        public InstanceInformation GetInstanceInformation()
         {
             return impl.GetInstanceInformation();
         }

@@ -281,7 +281,7 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
 
       private IBOMCollection Localize(IBOMCollection collection, CachedEntityType entityType)
       {
-         if (Deployment.Common.DeploymentValues.IsBrariVanWebClientDataCacheDirectoryEnabled)
+         if (DeploymentValues.IsBrariVanWebClientDataCacheDirectoryEnabled)
          {
             CachedEntityLocalizer localizer = CachedEntityLocalizerFactory.GetCachedEntityLocalizer(entityType);
 
@@ -440,7 +440,7 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
          IList list = (IList)entities;
 
          // Detach all entities to stop tracking by NHibernate
-         dbSession.Detach((System.Collections.IEnumerable)list);
+         dbSession.Detach(list);
 
          // Add to main cache and save to file
          entityDescriptor.TableCacheVersion = this.LastMaxDBVersionChecked;
@@ -968,8 +968,6 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
                catch (DirectoryNotFoundException)
                {
                   // Create the version file directory
-                  string dataCacheRootPath = CacheConfigurationValues.ClientDataCacheRootPath;
-
                   FileInfo versionFileInfo = new FileInfo(filePath);
 
                   Directory.CreateDirectory(versionFileInfo.Directory.FullName);
@@ -1083,8 +1081,6 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
                catch (DirectoryNotFoundException)
                {
                   // Create the entity data directory
-                  string dataCacheRootPath = CacheConfigurationValues.ClientDataCacheRootPath;
-
                   FileInfo fileInfo = new FileInfo(filePath);
 
                   Directory.CreateDirectory(fileInfo.Directory.FullName);

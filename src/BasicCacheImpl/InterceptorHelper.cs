@@ -34,9 +34,7 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
                     {
                         try
                         {
-                            string interceptorClass = null;
-
-                            interceptorClass = Cache.ConfigurationManager.DeploymentSpec.InterceptorClass;
+                            string interceptorClass = Cache.ConfigurationManager.DeploymentSpec.InterceptorClass;
 
                             if (ValueUtility.IsNotEmptyOrNullString(interceptorClass))
                             {

@@ -291,7 +291,7 @@ namespace BrariVan.Business.Cache.BasicCacheImpl
 					}
 					if ( tablesString.Length == 0)
 					{
-						maxDBVersion = (int)-1;
+						maxDBVersion = -1;
 						return result;
 					}
 
