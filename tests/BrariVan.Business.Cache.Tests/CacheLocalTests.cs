@@ -22,7 +22,7 @@ using Xunit;
 namespace BrariVan.Business.Cache.Tests
 {
     /// <summary>
-    /// The jobs of the cache, driven through CacheLocal as the product joins it. The process has one
+    /// The cache driven through CacheLocal, as the product uses it. The process has one
     /// cache, started for the user "tester" (the role "Restricted" denies him "Secret Lab", "Vault" and "Mallory").
     /// </summary>
     public class CacheLocalTests
